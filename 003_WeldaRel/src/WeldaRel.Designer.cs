@@ -1,0 +1,23 @@
+namespace WeldaRel
+{
+    partial class WeldaRel
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+			this.components = new System.ComponentModel.Container();
+			this.ServiceName = "LSCM SDK System";
+		}
+    }
+}
