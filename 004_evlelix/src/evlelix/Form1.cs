@@ -13,6 +13,7 @@ using RestSharp;
 using System.Net.Security;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ralmerix;
 
 namespace evlelix
 {

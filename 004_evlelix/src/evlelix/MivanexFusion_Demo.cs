@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using RestSharp;
 using System.Net;
+using ralmerix;
 
 namespace evlelix
 {
