@@ -79,7 +79,7 @@ namespace WeldaRel
                         break;
                     }
                     else
-                        RequestAdditionalTime(3000);
+                        try { RequestAdditionalTime(3000); } catch { } // no service controller to ask (ConsoleOnStop, Mono): keep waiting
                 } while (tService.IsAlive || tServiceStop.IsAlive);
             }
             catch
