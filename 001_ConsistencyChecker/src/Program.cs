@@ -81,6 +81,7 @@ namespace ConsistencyChecker
                     // dependencies, so this checks more than file presence. A DLL whose bitness
                     // differs from this process's also fails here, with a code other than 126.
                     IntPtr libHandle = NativeMethods.LoadLibrary(strPathDLL);
+                    int iLastError = Marshal.GetLastWin32Error();
                     if (libHandle == IntPtr.Zero)
                     {
                         if (bNotifyErrors)
@@ -100,7 +101,7 @@ namespace ConsistencyChecker
                             // With bAllowErrors false, a load failure still passes if
                             // bAllowError126 is set and the code is 126. Any other code ends the
                             // check. With the defaults, only 126 is tolerated.
-                            if(!bAllowError126 || Marshal.GetLastWin32Error() !=  ERROR_MOD_NOT_FOUND)
+                            if(!bAllowError126 || iLastError !=  ERROR_MOD_NOT_FOUND)
                                 return false;
                         }
                     }
