@@ -262,7 +262,7 @@ namespace evlelix
                 {
                     listBox_output.Items.Add("Raw Response >> " + rawContent);
                     TryToDeserializeContent(rawContent, out myContent);
-                    //Search for HMSCls ( Home in Progress )                   
+                    //Search for u32MotionStatus ( bit 64: Home in Progress )                   
                     foreach (var item in myContent)
                     {
                         if (item.GetType() == typeof(Dictionary<string, string>))
@@ -270,7 +270,7 @@ namespace evlelix
                             Dictionary<string, string> myItemDict = ((Dictionary<string, string>)item);
                             foreach (KeyValuePair<string, string> entry in (Dictionary<string, string>)myItemDict)
                             {
-                                if (entry.Key.Equals("HMSCls",StringComparison.CurrentCultureIgnoreCase))
+                                if (entry.Key.Equals("u32MotionStatus",StringComparison.CurrentCultureIgnoreCase))
                                 {
                                     homeFlagState = uint.Parse(entry.Value);
                                     break;
@@ -290,7 +290,7 @@ namespace evlelix
                     //Wait
                     System.Threading.Thread.Sleep(50);
                 }
-            } while ((homeFlagState & 64u) == 256u);
+            } while ((homeFlagState & 64u) == 64u);
 
             Thread.Sleep(500);
             refreshListBox(listBox_output);
