@@ -261,7 +261,7 @@ namespace JSONServerDemo
                         // double in AddParameters.
                         if (!float.TryParse(value, out float result))
                         {
-                            ConsoleLog("could not parse value: " + value + "used for set velocity, please input a float value");
+                            ConsoleLog("could not parse value: " + value + " used for set velocity, please input a float value");
                             return false;
                         }
                     }
@@ -573,11 +573,11 @@ namespace JSONServerDemo
                     // false. Any other exception is rethrown.
                     if (ex is System.FormatException)
                     {
-                        ConsoleLog("parameter: " + param.sName + "has incorrect value: " + param.sValue + " expected paramter of type: " + param.eType.ToString());
+                        ConsoleLog("parameter: " + param.sName + " has incorrect value: " + param.sValue + " expected paramter of type: " + param.eType.ToString());
                     }
                     else if (ex is System.OverflowException)
                     {
-                        ConsoleLog("parameter: " + param.sName + "has out of bounds value: " + param.sValue);
+                        ConsoleLog("parameter: " + param.sName + " has out of bounds value: " + param.sValue);
                     }
                     else
                     {
@@ -606,7 +606,7 @@ namespace JSONServerDemo
                     ipAddress = "http://" + ipAddress;
                 }
 
-                if (ipTextBox.Text.IndexOf(":") == -1)
+                if (ipAddress.IndexOf(":", ipAddress.IndexOf("//") + 2) == -1)
                 {
                     ipAddress += ":991";
                 }

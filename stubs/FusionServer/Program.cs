@@ -92,10 +92,12 @@ namespace FusionServer
 
         void MoveTo(double target)
         {
-            from = Position;
+            DateTime now = DateTime.Now;
+            double position = Position;
+            end = now.AddSeconds(Math.Abs(target - position) / 1000.0 / (double)properties["floatTargetSpeedmm_S"]);
+            from = position;
             to = target;
-            start = DateTime.Now;
-            end = start.AddSeconds(Math.Abs(to - from) / 1000.0 / (double)properties["floatTargetSpeedmm_S"]);
+            start = now;
         }
 
         public override JToken Invoke(string function, JObject parameters)
@@ -233,10 +235,12 @@ namespace FusionServer
                 JToken result = device.Invoke(parts[2], parameters);
                 return new JObject(new JProperty("jsonrpc", "2.0"), new JProperty("result", result), new JProperty("id", id));
             }
-            catch (RpcException e)
+            catch (Exception e)
             {
-                Console.WriteLine($"  error {e.Code}: {e.Message}");
-                return Error(id, method, e);
+                // A value of the wrong type (a speed of 0 or a text, say) is an internal error, not a crash.
+                var error = e as RpcException ?? new RpcException(-32603, "Internal error: " + e.Message);
+                Console.WriteLine($"  error {error.Code}: {error.Message}");
+                return Error(id, method, error);
             }
         }
 
