@@ -47,7 +47,10 @@ for name in "${names[@]}"; do
         failed=$((failed + 1))
         continue
     fi
-    out=$(timeout 1800 xvfb-run -a mono "$runner" "$dll" -parallel none -noshadow 2>&1)
+    # The update tool's serial tests open socat pseudo-terminals, which Mono opens only with stubs/ptyioctl.
+    preload=""
+    [ "$name" = PelveLio.Tests ] && preload="LD_PRELOAD=$PWD/stubs/ptyioctl/bin/libptyioctl.so"
+    out=$(env $preload timeout 1800 xvfb-run -a mono "$runner" "$dll" -parallel none -noshadow 2>&1)
     echo "$out"
     summary=$(echo "$out" | grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*, Skipped: [0-9]*' | tail -n 1)
     if [ -z "$summary" ]; then

@@ -555,6 +555,7 @@ namespace PelveLio
                 button_SelectFile.Visible = true;
                 linkLabel1.Visible = true;
                 checkBox_SettingsProgram.Checked = true;
+                button_update.Text = "Program and Verify";
                 button_update.Visible = true;
                 progressBar1.Visible = true;
                 label_progression.Visible = true;
@@ -1704,7 +1705,7 @@ namespace PelveLio
             this.checkBox_SettingsProgram.TabIndex = 0;
             this.checkBox_SettingsProgram.Text = "Program";
             this.checkBox_SettingsProgram.UseVisualStyleBackColor = true;
-            this.checkBox_SettingsProgram.CheckStateChanged += new System.EventHandler(this.checkBox_SettingsProgram_CheckStateChanged);
+            this.checkBox_SettingsProgram.CheckedChanged += new System.EventHandler(this.checkBox_SettingsProgram_CheckStateChanged);
             // 
             // checkBox_SettingsVerify
             // 
@@ -1715,7 +1716,7 @@ namespace PelveLio
             this.checkBox_SettingsVerify.TabIndex = 1;
             this.checkBox_SettingsVerify.Text = "Verify";
             this.checkBox_SettingsVerify.UseVisualStyleBackColor = true;
-            this.checkBox_SettingsVerify.CheckStateChanged += new System.EventHandler(this.checkBox_SettingsVerify_CheckStateChanged);
+            this.checkBox_SettingsVerify.CheckedChanged += new System.EventHandler(this.checkBox_SettingsVerify_CheckStateChanged);
             // 
             // linkLabel1
             // 

@@ -205,6 +205,7 @@ namespace PelveLio {
             try { 
                 modbus_close(modbusPtr);
                 modbus_free(modbusPtr);
+                modbusPtr = IntPtr.Zero;
             } catch(Exception) {
                 return (false);
             }
