@@ -10,6 +10,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using GaltezaController;
@@ -261,7 +262,8 @@ namespace PelveLio.Tests
 
         [Theory]
         [InlineData("127.0.0.1")]   // Modbus TCP, port 502
-        [InlineData("Server")]      // the JSON server's pipe: native path (libmodbus), which fails here
+        [InlineData("Server")]      // a pipe name without its comma: no pipe path to open
+        [InlineData(".,COM3")]      // the pipe \\.\pipe\MivanexFusionPipeCOM3 is missing: the native context is freed once
         public void P1_StartWithAnAddressWhereNothingAnswers_ShowsTheConnectionBoxAndEnds(string name)
         {
             Tool tool = Start(null, name, "1");
@@ -352,14 +354,20 @@ namespace PelveLio.Tests
         }
 
         [Theory]
-        [InlineData(false, true)]   // Modbus TCP from a console start: jump to the gold image, program, verify, field image
-        [InlineData(true, true)]    // serial line in ASCII start mode: "JUMPC;", then Modbus RTU at node 1
-        [InlineData(false, false)]  // Verify only, of a file never programmed: verification fails
-        public void P5_ProgramAndVerify_UpdatesTheController(bool asciiSerial, bool program)
+        [InlineData("tcp", true)]     // Modbus TCP from a console start: jump to the gold image, program, verify, field image
+        [InlineData("ascii", true)]   // serial line in ASCII start mode: "JUMPC;", then Modbus RTU at node 1
+        [InlineData("pipe", true)]    // P7: the JSON server's pipe from a console start, RTU through libmodbus
+        [InlineData("tcp", false)]    // Verify only, of a file never programmed: verification fails
+        public void P5_P7_ProgramAndVerify_UpdatesTheController(string line, bool program)
         {
             Controller controller;
             Tool tool;
-            if (asciiSerial)
+            if (line == "tcp")
+            {
+                controller = Standin();
+                tool = Start(null, "127.0.0.1", "1");
+            }
+            else if (line == "ascii")
             {
                 SerialLine();
                 controller = Standin("--serial", StandinPort, "--ascii", "--node", "9");
@@ -367,8 +375,20 @@ namespace PelveLio.Tests
             }
             else
             {
-                controller = Standin();
-                tool = Start(null, "127.0.0.1", "1");
+                // "COM3 1 ." names ".,COM3": the pipe \\.\pipe\MivanexFusionPipeCOM3, a file of the working folder here.
+                SerialLine();
+                const string pipe = @"\\.\pipe\MivanexFusionPipeCOM3";
+                unlink(pipe);
+                Assert.Equal(0, symlink(ToolPort, pipe));
+                cleanup.Add(() => unlink(pipe));
+                controller = Standin("--serial", StandinPort);
+                tool = Start(null, "COM3", "1", ".");
+
+                Assert.Equal("Server", tool.Text("comboBox_serialport"));
+                Assert.Equal("115200", tool.Text("comboBox_baudrate"));
+                Assert.Equal("123456ABC", tool.Text("bitStreamPartNumberValue"));
+                Assert.Equal("100200", tool.Text("partNumberValue"));
+                Assert.Equal("1.2.3.4", tool.Text("firmwareVerValue"));
             }
             tool.SelectFile(Mcs());
             tool.On(() => tool.Field<CheckBox>("checkBox_SettingsProgram").Checked = program);
@@ -381,14 +401,20 @@ namespace PelveLio.Tests
             Assert.True(tool.Saw("Update successful|"));
             string log = controller.Log.ToString();
             Assert.Contains("Gold image loaded", log);
-            Assert.EndsWith("Field image loaded: bitstream part number 123456, " + (asciiSerial ? "ASCII mode" : "node 1"), log.Trim());
+            Assert.EndsWith("Field image loaded: bitstream part number 123456, " + (line == "ascii" ? "ASCII mode" : "node 1"), log.Trim());
             Assert.Equal(!program, tool.Saw("|Verification failed"));
             Assert.Equal(program, log.Contains("Verify finished"));
             if (program)
                 Assert.Equal(Padded(312, 512), Enumerable.Range(0, 512).Select(i => controller.Memory[(uint)(0x10000 + i)]));
             // A console start ends after the update; otherwise the form is back at Connect.
-            Wait(() => asciiSerial ? tool.Text("button_Connect") == "Connect" : tool.Ended, 30, "the form to reset");
+            Wait(() => line == "ascii" ? tool.Text("button_Connect") == "Connect" : tool.Ended, 30, "the form to reset");
         }
+
+        [DllImport("libc")]
+        static extern int symlink(string target, string linkpath);
+
+        [DllImport("libc")]
+        static extern int unlink(string path);
 
         [Fact]
         public void P6_HelpAboutAndTheUsbSerialLink_OpenTheirDialogs()
@@ -399,21 +425,6 @@ namespace PelveLio.Tests
             tool.Click("linkLabel1_Click");
 
             Assert.Equal(new[] { "About|Form_About", "How to decrease programming time with USB to Serial converter|Form_USBSerialConverterHelp" }, tool.Boxes);
-        }
-
-        [Fact]
-        public void P7_NativePath_ReadsAndWritesRegistersThroughLibmodbus()
-        {
-            Controller controller = Standin();
-            var modbus = new Modbus_Interface(true);
-
-            Assert.True(modbus.Connect("127.0.0.1", 115200, 1));
-            Assert.Equal(new ushort[] { 0x0001, 0xE240, 0x0043, 0x4241 }, modbus.ReadHoldingRegisters(0, 4));   // 123456, "ABC"
-            Assert.Equal(new ushort[] { 0x0001, 0x8768 }, modbus.ReadInputRegisters(2010, 2));                 // 100200
-            modbus.WriteMultipleRegisters(48, new ushort[] { 0x0024, 0x0001 });
-            Assert.Equal(new ushort[] { 0x0024, 0x0001 }, controller.Registers.Skip(48).Take(2));
-            Assert.True(modbus.Disconnect());
-            Assert.True(modbus.Disconnect());   // a second disconnect frees nothing twice
         }
 
         [Fact]
