@@ -210,6 +210,9 @@ namespace JSONServerDemo.Tests
         {
             string file = Path.Combine(Path.GetTempPath(), "JSONServerDemo.Tests.picked.xml");
             File.WriteAllText(file, "<Script/>");
+            // Mono's dialog opens in the folder it last showed (or on a Desktop that may not exist, where Open only
+            // shows a box): start it where the file is, as a user would browse there.
+            Ui(() => Field<OpenFileDialog>("openFileDialog").InitialDirectory = Path.GetTempPath());
             form.BeginInvoke((Action)(() => Click("openFileButton_Click")));
             Form dialog = null;
             Until(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible)) != null);
@@ -221,14 +224,14 @@ namespace JSONServerDemo.Tests
                     for (int i = 0; i < all.Count; i++)
                         all.AddRange(all[i].Controls.Cast<Control>());
                     all.OfType<ComboBox>().First(c => c.Text == "Select a xml file").Text = file;
-                    all.OfType<Button>().First(b => b.Text == "Open").PerformClick();
+                    dialog.BeginInvoke((Action)all.OfType<Button>().First(b => b.Text == "Open").PerformClick);
                     return 0;
                 });
                 Until(() => Ui(() => Field<TextBox>("filenameTextBox").Text) == file);
             }
             finally
             {
-                Ui(() => { if (dialog.Visible) dialog.Close(); return 0; });
+                Ui(() => { foreach (var f in Application.OpenForms.Cast<Form>().Where(f => f != form).Reverse().ToList()) f.Close(); return 0; });
             }
         }
 
