@@ -49,7 +49,17 @@ namespace JSONServerDemo
         async private void LoadXMLDocument(string file)
         {
             XmlDocument xmldoc = new XmlDocument();
-            xmldoc.Load(file);
+            try
+            {
+                xmldoc.Load(file);
+            }
+            catch (Exception e)
+            {
+                // a missing or malformed script ends the run here, with the reason in the log
+                ConsoleLog(e.Message);
+                bFinished = true;
+                return;
+            }
 
             // look for sections, when found, search for inner commands
             foreach (XmlNode section in xmldoc.DocumentElement.ChildNodes)
@@ -273,9 +283,8 @@ namespace JSONServerDemo
                     }
             }
             parameters.Add(new JsonParameter("floatTargetSpeedmm_S", value, JSONOBJECTTYPES.DOUBLE));
-            await SendRequest(1, $"{device}.IMotion.SetProperty", parameters);
 
-            return true;
+            return await SendRequest(1, $"{device}.IMotion.SetProperty", parameters) != "request failed";
         }
 
         /// <summary>
@@ -346,6 +355,12 @@ namespace JSONServerDemo
                                             stopped = true;
                                         }
                                     }
+                                    else
+                                    {
+                                        ConsoleLog("Cannot get motion status!");
+
+                                        return false;
+                                    }
                                 }
                             }
                             else
@@ -396,9 +411,7 @@ namespace JSONServerDemo
                     {
                         jsonParameters.Add(new JsonParameter("i32LEDEnable", value, JSONOBJECTTYPES.INT));
 
-                        await SendRequest(1, $"{device}.IIlluminate.SetProperty", jsonParameters);
-
-                        return true;
+                        return await SendRequest(1, $"{device}.IIlluminate.SetProperty", jsonParameters) != "request failed";
                     }
                 case "Illumination":
                     {
@@ -444,7 +457,8 @@ namespace JSONServerDemo
                             String property = device == "OBTERORingLight" ? "floatVoltageDimmingPrcnt" : "floatCurrentDimmingPrcnt";
                             jsonParameters.Add(new JsonParameter(result == 0 ? property : "floatDutyCyclePrcnt", value, JSONOBJECTTYPES.DOUBLE));
 
-                            await SendRequest(1, $"{device}.IIlluminate.SetProperty", jsonParameters);
+                            if (await SendRequest(1, $"{device}.IIlluminate.SetProperty", jsonParameters) == "request failed")
+                                return false;
                         }
                         catch (Newtonsoft.Json.JsonReaderException)
                         {
@@ -527,7 +541,8 @@ namespace JSONServerDemo
             catch(Exception e) // if something went wrong notify user
             {
                  ConsoleLog("request failed");
-                // Callers that parse the reply get this non-JSON text and fail at parse time.
+                // Callers that parse the reply get this non-JSON text and fail at parse time; the
+                // property setters compare with it.
                 return "request failed";
             }
         }
@@ -548,9 +563,9 @@ namespace JSONServerDemo
                 if (param.sValue != null) // ignore the output of the function here
                 {
                     // try to detect correct number format: '1,000.5' and '1.000,5'
-                    if (Regex.IsMatch(param.sValue, @"^(:?[\d,]+\.)*\d+$"))
+                    if (Regex.IsMatch(param.sValue, @"^-?(:?[\d,]+\.)*\d+$"))
                         provider = new CultureInfo("en-US");
-                    else if (Regex.IsMatch(param.sValue, @"^(:?[\d.]+,)*\d+$"))
+                    else if (Regex.IsMatch(param.sValue, @"^-?(:?[\d.]+,)*\d+$"))
                         provider = new CultureInfo("de-DE");
                 }
 

@@ -235,6 +235,17 @@ namespace JSONServerDemo.Tests
             }
         }
 
+        [Fact]
+        public void MissingScriptFile_IsLogged_AndTheRunEnds()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "JSONServerDemo.Tests.missing.xml");
+            Ui(() => Field<TextBox>("ipTextBox").Text = "localhost:" + app.Port);
+            Ui(() => Field<TextBox>("filenameTextBox").Text = file);
+            Click("startScriptButton_Click");
+            Assert.Matches($"^running tests on address: http://localhost:{app.Port}\n.*{Regex.Escape(file)}.*\ntest finished\n$", Finish());
+            Assert.Equal("True False Pause False", Buttons);
+        }
+
         [Theory]
         [InlineData("2", "Repeating 2 times\n", 2)]
         [InlineData("0", "Repeating infinite times\n", 0)]
@@ -256,6 +267,7 @@ namespace JSONServerDemo.Tests
         [InlineData("1,000.5", JSONOBJECTTYPES.DOUBLE, "1000.5")]
         [InlineData("1.000,5", JSONOBJECTTYPES.DOUBLE, "1000.5")]
         [InlineData("-250", JSONOBJECTTYPES.DOUBLE, "-250.0")]
+        [InlineData("-12,5", JSONOBJECTTYPES.DOUBLE, "-12.5")]
         [InlineData("7", JSONOBJECTTYPES.INT, "7")]
         [InlineData(null, JSONOBJECTTYPES.NULL, "null")]
         [InlineData("abc", JSONOBJECTTYPES.DOUBLE, "parameter: p has incorrect value: abc expected paramter of type: DOUBLE")]
