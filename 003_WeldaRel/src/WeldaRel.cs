@@ -32,6 +32,8 @@ namespace WeldaRel
 
         private unsafe void StopService()
         {
+            // A stop that comes while the native start is still running waits for its context.
+            tService.Join();
             EvvazoStopSystem(pContext);
         }
 

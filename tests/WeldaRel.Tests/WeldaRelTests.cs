@@ -35,16 +35,19 @@ public class WeldaRelTests
         Assert.False(((Thread)Field("tServiceStop").GetValue(service)).IsAlive);
     }
 
-    [Fact] // OnStop waits for a start still running past the first 2 s, outside the service controller too.
+    [Fact] // OnStop waits for a start still running past the first 2 s, outside the service controller too; the native
+           // stop waits for the context that start returns.
     public void ConsoleOnStop_WaitsForTheStartThread()
     {
         var service = new WeldaRel.WeldaRel();
-        var start = new Thread(() => Thread.Sleep(3000));
+        bool stopWaited = false;
+        var start = new Thread(() => { Thread.Sleep(3000); stopWaited = ((Thread)Field("tServiceStop").GetValue(service)).IsAlive; });
         start.Start();
         Field("tService").SetValue(service, start);
 
         service.ConsoleOnStop();
         Assert.False(start.IsAlive);
+        Assert.True(stopWaited);
     }
 
     [Fact] // W2: as installutil does: the RunInstaller(true) type, created and run, installs the service as NetworkService.
