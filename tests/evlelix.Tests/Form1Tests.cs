@@ -103,13 +103,28 @@ namespace evlelix.Tests
             $"[{{\"jsonrpc\":\"2.0\",\"method\":\"{method}\",\"id\":1,\"params\":{parameters}}}]");
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void E1_Connect_ShowsServerVersionOrNotConnectedWithAdvice(bool serverUp)
+        [InlineData(true, null)]
+        [InlineData(false, null)]
+        [InlineData(false, "<html>Service Unavailable</html>")] // something else on the port answers with a page
+        public void E1_Connect_ShowsServerVersionOrNotConnectedWithAdvice(bool serverUp, string page)
         {
             if (serverUp)
                 StartServer();
+            var other = new HttpListener();
+            if (page != null)
+            {
+                other.Prefixes.Add($"http://localhost:{port}/");
+                other.Prefixes.Add($"http://127.0.0.1:{port}/");
+                other.Start();
+                other.BeginGetContext(r =>
+                {
+                    var response = other.EndGetContext(r).Response;
+                    response.StatusCode = 503;
+                    using (var w = new StreamWriter(response.OutputStream)) w.Write(page);
+                }, null);
+            }
             Start(port.ToString());
+            other.Close();
             if (serverUp)
             {
                 Assert.Matches(@"^JSON \d+\.\d+\.\d+\.\d+$", Text("textBox_serverVersion"));

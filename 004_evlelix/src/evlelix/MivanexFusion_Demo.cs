@@ -111,8 +111,15 @@ namespace evlelix
             catch
             {
                 // A reply that is not an array lands here; it is parsed as a single response but
-                // nothing is taken from it, so the method still returns false.
-                var response = Newtonsoft.Json.JsonConvert.DeserializeObject<MivanexFusion_JsonResponse>(ir_get.Content);
+                // nothing is taken from it, so the method still returns false. A reply that is not
+                // JSON at all, such as an error page, fails that parse too and also returns false.
+                try
+                {
+                    var response = Newtonsoft.Json.JsonConvert.DeserializeObject<MivanexFusion_JsonResponse>(ir_get.Content);
+                }
+                catch (Newtonsoft.Json.JsonException)
+                {
+                }
             }
             return false;
         }
