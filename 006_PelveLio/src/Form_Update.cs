@@ -1246,6 +1246,11 @@ namespace PelveLio
                 // loop at the first failing sector.
                 _GALTEZA_Common.Verify_Finished();
             }
+            else
+            {
+                // The update ends as failed: no unlock, no jump to the field image.
+                throw new Exception("Verification failed");
+            }
         }
 
         private void JumpToGoldimage(out int nGoldImageNode)

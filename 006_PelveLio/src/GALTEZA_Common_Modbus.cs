@@ -241,7 +241,7 @@ namespace PelveLio
             }
 
             // Example: register 0x00240000 gives 0 for DIO1, 1 for DIO2 and 2 for DIO3.
-            return (Convert.ToInt32(OutputReg) & AuxMask) >> Offset; 
+            return Convert.ToInt32(OutputReg & AuxMask) >> Offset; 
         }
     
         /// <summary>
@@ -697,7 +697,7 @@ namespace PelveLio
         /// </summary>
         private uint Modbus_16bitRegsTo32bitReg(ushort MSB, ushort LSB)
         {
-            return (Convert.ToUInt32((Convert.ToInt32((short)MSB) << 16) + (int)LSB));
+            return (Convert.ToUInt32(MSB) << 16) + Convert.ToUInt32(LSB);
         }
 
         /// <summary>

@@ -37,6 +37,8 @@ namespace PelveLio
             _SerialCOMPort = SerialCOMPort;
             _SerialBaudrate = SerialBaudrate;
 
+            // A port still open from an earlier Connect is closed first.
+            Disconnect();
             _serialPort = new SerialPort(_SerialCOMPort, _SerialBaudrate, System.IO.Ports.Parity.None, 8, StopBits.One);
             
             try 
@@ -45,7 +47,7 @@ namespace PelveLio
             }
             catch 
             { 
-                // When opening fails, _Connected keeps its previous value.
+                // When opening fails, _Connected stays false.
                 return false; 
             }
                 

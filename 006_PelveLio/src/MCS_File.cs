@@ -128,7 +128,7 @@ namespace PelveLio
                         fwVersionFound = true;
                     }
                     else if (lines[iter].IndexOf(";GI") != -1) {
-                        GoldenBitStream = lines[iter].Substring(lines[iter].IndexOf(";GI") + 3);
+                        GoldenBitStream = lines[iter].Substring(lines[iter].IndexOf(";GI") + 3).TrimEnd();
 
                         lines[iter] = lines[iter].Remove(lines[iter].IndexOf(";")) + "\r";
                         goldenIdFound = true;
@@ -143,7 +143,7 @@ namespace PelveLio
                     }
 
                     // remember the last non-empty line
-                    if (lines[iter] != "") {
+                    if (lines[iter].TrimEnd('\r') != "") {
                         // Taken after the tag is cut off, so a tagged end-of-file line still
                         // matches the check below.
                         lastLine = lines[iter];
@@ -232,9 +232,9 @@ namespace PelveLio
 
         /// <summary>
         /// Expects 16-byte records whose addresses step by 16. BlockSize must be at least 16,
-        /// because blockDepth is zero otherwise and the loop condition divides by it. Example:
-        /// BlockSize 256 gives blockDepth 16, and 20 records are padded to 32, giving two 256-byte
-        /// blocks.
+        /// because blockDepth is zero otherwise and the padding and the loop condition divide by
+        /// it. Example: BlockSize 256 gives blockDepth 16, and 20 records are padded to 32, giving
+        /// two 256-byte blocks.
         /// </summary>
         private void MemoryBlockResize(int BlockSize) {
             int j = 0;
@@ -253,11 +253,14 @@ namespace PelveLio
                 }
             }
 
-            // Only AddressArray.Count / blockDepth blocks are built. Records left over when
-            // blockDepth does not divide the padded count are not included.
-            int addressRemainder = AddressArray.Count % 16;
+            // Records are padded to a multiple of 16 and of blockDepth, so the
+            // AddressArray.Count / blockDepth blocks built below hold every record.
+            int padCount = 16;
+            while(padCount % blockDepth != 0)
+                padCount += 16;
+            int addressRemainder = AddressArray.Count % padCount;
             if(addressRemainder != 0) {
-                int numMissingAddresses = 16 - addressRemainder;
+                int numMissingAddresses = padCount - addressRemainder;
                 for(j = 0; j < numMissingAddresses; j++) {
                     // Filler records continue 16 bytes past the last address and hold only 0xFF.
                     AddressArray.Add(AddressArray[AddressArray.Count - 1] + 16);

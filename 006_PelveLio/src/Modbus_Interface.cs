@@ -135,6 +135,12 @@ namespace PelveLio {
                 _serialPort.Dispose();
             }
 
+            if(_ipMaster != null)
+                _ipMaster.Dispose();
+
+            if(_tcpClient != null)
+                _tcpClient.Close();
+
             _Connected = false;
 
             return (true);
@@ -189,6 +195,7 @@ namespace PelveLio {
             }
 
             // Connection details are stored only after a successful connect.
+            _Connected = true;
             _SerialBaudrate = baudrate;
             _SerialCOMPort = serialPort;
             _masterRTU_nodeAddr = node;
@@ -206,6 +213,7 @@ namespace PelveLio {
                 modbus_close(modbusPtr);
                 modbus_free(modbusPtr);
                 modbusPtr = IntPtr.Zero;
+                _Connected = false;
             } catch(Exception) {
                 return (false);
             }
@@ -239,7 +247,7 @@ namespace PelveLio {
                 // read 2 registers at a time
                 for(int i = 0; i < nRegsToRead; i += 2) {
                     UInt16[] _tmpRet = new UInt16[2];
-                    bStatus = 0 <= modbus_read_registers(modbusPtr, (int)(uOffset + i), 2, _tmpRet);
+                    bStatus &= 0 <= modbus_read_registers(modbusPtr, (int)(uOffset + i), 2, _tmpRet);
                     uRet[i] = _tmpRet[0];
                     if(i + 1 < nRegsToRead)
                         uRet[i + 1] = _tmpRet[1];
@@ -262,7 +270,9 @@ namespace PelveLio {
         public UInt16[] ReadHoldingRegisters(UInt16 uOffset, UInt16 nSize) {
             if(_UsingPipe) {
                 UInt16[] uRet;
-                MReadRegister(uOffset, (int)nSize, out uRet);
+                // A failed native read is an error, as it is for the NModbus masters.
+                if(!MReadRegister(uOffset, (int)nSize, out uRet))
+                    throw new System.IO.IOException("Modbus read failed");
                 return (uRet);
             } else if(isTCPIP) {
                 return (_ipMaster.ReadHoldingRegisters(_masterRTU_nodeAddr, uOffset, nSize));
@@ -274,7 +284,8 @@ namespace PelveLio {
 
         public void WriteMultipleRegisters(UInt16 uOffset, UInt16[] hValues) {
             if(_UsingPipe) {
-                MWriteRegisters(uOffset, hValues.Length, hValues);
+                if(!MWriteRegisters(uOffset, hValues.Length, hValues))
+                    throw new System.IO.IOException("Modbus write failed");
             } else if(isTCPIP) {
                 _ipMaster.WriteMultipleRegisters(_masterRTU_nodeAddr, uOffset, hValues);
             } else {
@@ -288,7 +299,8 @@ namespace PelveLio {
         public UInt16[] ReadInputRegisters(UInt16 startAddress, UInt16 numberOfPoints) {
             if(_UsingPipe) {
                 UInt16[] uRet;
-                MReadRegister(startAddress, (int)numberOfPoints, out uRet);
+                if(!MReadRegister(startAddress, (int)numberOfPoints, out uRet))
+                    throw new System.IO.IOException("Modbus read failed");
                 return (uRet);
             } else if(isTCPIP) {
                 return (_ipMaster.ReadInputRegisters(_masterRTU_nodeAddr, startAddress, numberOfPoints));

@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -256,6 +257,9 @@ namespace PelveLio.Tests
             tool.Click("button_Connect_Click");
             Assert.Equal("Connect", tool.Text("button_Connect"));
             Assert.Equal("Disconnected", tool.On(() => tool.Field<ToolStripStatusLabel>("toolStripStatusLabel1").Text));
+            object link = typeof(GALTEZA_Common_Modbus).GetField("modbusInterface", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool.Field<GALTEZA_Common_Modbus>("_GALTEZA_Common"));
+            var tcp = (TcpClient)typeof(Modbus_Interface).GetField("_tcpClient", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(link);
+            Assert.Throws<ObjectDisposedException>(() => tcp.GetStream());   // the socket is closed
             Assert.False(tool.On(() => tool.Field<GroupBox>("groupBox_program").Visible));
             Assert.Empty(tool.Boxes);
         }
@@ -356,8 +360,9 @@ namespace PelveLio.Tests
         [Theory]
         [InlineData("tcp", true)]     // Modbus TCP from a console start: jump to the gold image, program, verify, field image
         [InlineData("ascii", true)]   // serial line in ASCII start mode: "JUMPC;", then Modbus RTU at node 1
-        [InlineData("pipe", true)]    // P7: the JSON server's pipe from a console start, RTU through libmodbus
-        [InlineData("tcp", false)]    // Verify only, of a file never programmed: verification fails
+        [InlineData("pipe", true)]    // P7: the JSON server's pipe from a console start, RTU through libmodbus; node 5,
+                                      // so the gold image is found at node 1 after a read at node 5 fails
+        [InlineData("tcp", false)]    // Verify only, of a file never programmed: verification fails, the update too
         public void P5_P7_ProgramAndVerify_UpdatesTheController(string line, bool program)
         {
             Controller controller;
@@ -375,14 +380,14 @@ namespace PelveLio.Tests
             }
             else
             {
-                // "COM3 1 ." names ".,COM3": the pipe \\.\pipe\MivanexFusionPipeCOM3, a file of the working folder here.
+                // "COM3 5 ." names ".,COM3": the pipe \\.\pipe\MivanexFusionPipeCOM3, a file of the working folder here.
                 SerialLine();
                 const string pipe = @"\\.\pipe\MivanexFusionPipeCOM3";
                 unlink(pipe);
                 Assert.Equal(0, symlink(ToolPort, pipe));
                 cleanup.Add(() => unlink(pipe));
-                controller = Standin("--serial", StandinPort);
-                tool = Start(null, "COM3", "1", ".");
+                controller = Standin("--serial", StandinPort, "--node", "5");
+                tool = Start(null, "COM3", "5", ".");
 
                 Assert.Equal("Server", tool.Text("comboBox_serialport"));
                 Assert.Equal("115200", tool.Text("comboBox_baudrate"));
@@ -398,10 +403,11 @@ namespace PelveLio.Tests
             Wait(() => tool.Saw("Update successful|") || tool.Saw("Update Failed|"), 90, "the update to end");
 
             Assert.Equal(new[] { "Update confirmation|" }, tool.Boxes.Take(1).Select(b => b.Substring(0, b.IndexOf('|') + 1)));
-            Assert.True(tool.Saw("Update successful|"));
+            Assert.Equal(program, tool.Saw("Update successful|"));
+            Assert.Equal(!program, tool.Saw("Update Failed|Verification failed"));
             string log = controller.Log.ToString();
             Assert.Contains("Gold image loaded", log);
-            Assert.EndsWith("Field image loaded: bitstream part number 123456, " + (line == "ascii" ? "ASCII mode" : "node 1"), log.Trim());
+            Assert.Equal(program, log.Trim().EndsWith("Field image loaded: bitstream part number 123456, " + (line == "ascii" ? "ASCII mode" : line == "pipe" ? "node 5" : "node 1")));
             Assert.Equal(!program, tool.Saw("|Verification failed"));
             Assert.Equal(program, log.Contains("Verify finished"));
             if (program)
@@ -442,6 +448,13 @@ namespace PelveLio.Tests
             Assert.Equal(0, file.ToMemoryBlock(128));
             Assert.Equal(new uint[] { 0x10000, 0x10080, 0x10100, 0x10180 }, file.AddressArray);
             Assert.Equal(Padded(312, 512), file.DataArray.SelectMany(block => block));
+
+            // 768 bytes, 48 records, in blocks of 512 bytes (32 records): padded to 64 records, no record left out.
+            file = new MCS_File();
+            file.Open(Mcs("", 768));
+            Assert.Equal(0, file.ToMemoryBlock(512));
+            Assert.Equal(new uint[] { 0x10000, 0x10200 }, file.AddressArray);
+            Assert.Equal(Padded(768, 1024), file.DataArray.SelectMany(block => block));
         }
 
         [Theory]
@@ -471,13 +484,13 @@ namespace PelveLio.Tests
         public void Common_DioFunctionFields_AreTwoBitFieldsOfTheHighWord()
         {
             Controller controller = Standin();
-            controller.Registers[48] = 0x0324;   // DIO1..DIO5 = 0, 1, 2, 0, 3
+            controller.Registers[48] = 0x8324;   // DIO1..DIO5 = 0, 1, 2, 0, 3; bit 31 set
             controller.Registers[49] = 0x0001;   // termination resistor
             GALTEZA_Common_Modbus common = Common();
 
             Assert.Equal(new[] { 0, 1, 2, 0, 3, -1 }, new[] { 1, 2, 3, 4, 5, 6 }.Select(common.ReadDIOFuncRegValue));
             common.WriteDIOFuncRegValue(4, 2);
-            Assert.Equal(new ushort[] { 0x03A4, 0x0001 }, controller.Registers.Skip(48).Take(2));
+            Assert.Equal(new ushort[] { 0x83A4, 0x0001 }, controller.Registers.Skip(48).Take(2));
         }
 
         [Theory]
