@@ -27,9 +27,9 @@ native() {
     done
 }
 native stubs/kernel32/kernel32.c libkernel32.so -ldl \
-    001_ConsistencyChecker/bin/Release/net48 tests/ConsistencyChecker.Tests/bin/Release/net48
+    ConsistencyChecker/bin/Release/net48 tests/ConsistencyChecker.Tests/bin/Release/net48
 native stubs/LSCMSDKSystem/LSCMSDKSystem.c libLSCMSDKSystem.so "" \
-    003_WeldaRel/bin/Release/net48 tests/WeldaRel.Tests/bin/Release/net48
+    WeldaRel/bin/Release/net48 tests/WeldaRel.Tests/bin/Release/net48
 native stubs/ptyioctl/ptyioctl.c libptyioctl.so -ldl stubs/ptyioctl/bin
 
 runner="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')"

@@ -1,5 +1,5 @@
 /* Stands in for LSCMSDKSystem.dll, the controller system's native library that the "LSCM SDK System"
-   service (003_WeldaRel) hosts. Only the two calls the service makes: EvvazoStartSystem hands out a new
+   service (WeldaRel) hosts. Only the two calls the service makes: EvvazoStartSystem hands out a new
    system context, EvvazoStopSystem takes it back. Built as libLSCMSDKSystem.so beside WeldaRel.exe. */
 #include <stdlib.h>
 

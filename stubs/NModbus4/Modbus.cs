@@ -1,4 +1,4 @@
-// Stand-in for NModbus4, the Modbus master library of 006_PelveLio (no registry here serves it). Written from
+// Stand-in for NModbus4, the Modbus master library of PelveLio (no registry here serves it). Written from
 // PelveLio's calls only: an RTU master over a SerialPort (frames with CRC-16) and a TCP master over a TcpClient
 // (frames with the MBAP header), each reading holding registers (function 3), input registers (function 4) and
 // writing multiple registers (function 16). An exception reply raises ModbusException; no reply in time raises

@@ -2,7 +2,7 @@
    loads a library with dlopen and frees it with dlclose. On failure the error code goes to errno,
    which Mono hands on as Marshal.GetLastWin32Error(): 126 (ERROR_MOD_NOT_FOUND) when the file or a
    library it needs is missing, 193 (ERROR_BAD_EXE_FORMAT) when the file is not a loadable library.
-   Mapped for Mono in 001_ConsistencyChecker/App.config; built to libkernel32.so by build.sh. */
+   Mapped for Mono in ConsistencyChecker/App.config; built to libkernel32.so by build.sh. */
 #include <dlfcn.h>
 #include <errno.h>
 #include <stdlib.h>

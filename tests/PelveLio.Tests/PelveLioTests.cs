@@ -1,4 +1,4 @@
-// Tests of the update tool 006_PelveLio: one per job (P1 to P7 of shared/JOBS.md) through Program.Main and the handlers of
+// Tests of the update tool PelveLio: one per job (P1 to P7 of shared/JOBS.md) through Program.Main and the handlers of
 // Form_Update, then the rules the jobs rest on. The controller is the stand-in stubs/GaltezaController, run in-process;
 // a serial line is a socat pty pair, which Mono opens only with LD_PRELOAD=stubs/ptyioctl/bin/libptyioctl.so.
 using System;
