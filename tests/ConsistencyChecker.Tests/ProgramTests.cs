@@ -82,7 +82,7 @@ namespace ConsistencyChecker.Tests
 
         string LoadFailed(string file, int code) => $"LoadLibrary failed ({dir}\\{file}): {code}";
 
-        // C1: under mode "all" each failing block shows its own box and the later blocks still run; the
+        // Under mode "all" each failing block shows its own box and the later blocks still run; the
         // success box stays away because some blocks failed.
         [Fact]
         public void ProductCheck_AllModeReportsEachFailedBlockAndRunsTheRest()
@@ -102,7 +102,7 @@ namespace ConsistencyChecker.Tests
             }, Run("all", "false", "true"));
         }
 
-        // C2: each .dll is loaded through the kernel32 stand-in: a missing dependency (126) passes by
+        // Each .dll is loaded through the kernel32 stand-in: a missing dependency (126) passes by
         // default, a file that is no library (193) fails the block with its per-file box.
         [Fact]
         public void LibraryCheck_LoadsEachDllAndFailsOnABadOne()

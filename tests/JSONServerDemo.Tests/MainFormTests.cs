@@ -129,7 +129,7 @@ namespace JSONServerDemo.Tests
         }
 
         [Fact]
-        public void D1_ScriptRunsToTestFinished_AndTheStandInAgrees()
+        public void ScriptRunsToTestFinished_AndTheStandInAgrees()
         {
             Rpc("PFABUSLED1.IIlluminate.SetProperty", new JObject(new JProperty("i32LEDEnable", 0)));
             Start("<Actions Name='A'>" +
@@ -164,7 +164,7 @@ namespace JSONServerDemo.Tests
         }
 
         [Fact]
-        public void D2_PauseWaitsForTheNextAction_ResumeGoesOn_StopEndsTheRun()
+        public void PauseWaitsForTheNextAction_ResumeGoesOn_StopEndsTheRun()
         {
             Start("<Actions Repeat='0'><Action DeviceName='Led' Description='on' FunctionName='LedEnable' Value='1' Delay='200'/></Actions>");
             Assert.Equal("False True Pause True", Buttons);
@@ -191,7 +191,7 @@ namespace JSONServerDemo.Tests
         }
 
         [Fact]
-        public void D3_DisplayJsonEchoesEachRequestButThePolls()
+        public void DisplayJsonEchoesEachRequestButThePolls()
         {
             Ui(() => Field<CheckBox>("displayJSONCheckbox").Checked = true);
             Start("<Actions><Action DeviceName='Led' FunctionName='Illumination' Value='30'/><Action DeviceName='Focus' FunctionName='MoveUp' Value='0'/></Actions>");
@@ -206,7 +206,7 @@ namespace JSONServerDemo.Tests
         }
 
         [Fact]
-        public void D4_OpenFileButtonFillsScriptFile()
+        public void OpenFileButtonFillsScriptFile()
         {
             string file = Path.Combine(Path.GetTempPath(), "JSONServerDemo.Tests.picked.xml");
             File.WriteAllText(file, "<Script/>");

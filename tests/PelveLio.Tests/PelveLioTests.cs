@@ -1,4 +1,4 @@
-// Tests of the update tool PelveLio: one per job (P1 to P7 of shared/JOBS.md) through Program.Main and the handlers of
+// Tests of the update tool PelveLio: one per use of the tool through Program.Main and the handlers of
 // Form_Update, then the rules the jobs rest on. The controller is the stand-in stubs/GaltezaController, run in-process;
 // a serial line is a socat pty pair, which Mono opens only with LD_PRELOAD=stubs/ptyioctl/bin/libptyioctl.so.
 using System;
@@ -230,7 +230,7 @@ namespace PelveLio.Tests
         }
 
         [Fact]
-        public void P1_StartWithoutArguments_FillsTheFormFromInitCfg()
+        public void StartWithoutArguments_FillsTheFormFromInitCfg()
         {
             Tool tool = Start(null);
 
@@ -243,7 +243,7 @@ namespace PelveLio.Tests
         }
 
         [Fact]
-        public void P1_P2_StartWithAnAddress_ConnectsAtOnceOverTcpAndDisconnects()
+        public void StartWithAnAddress_ConnectsAtOnceOverTcpAndDisconnects()
         {
             Standin();
             Tool tool = Start(null, "127.0.0.1", "1");
@@ -268,7 +268,7 @@ namespace PelveLio.Tests
         [InlineData("127.0.0.1")]   // Modbus TCP, port 502
         [InlineData("Server")]      // a pipe name without its comma: no pipe path to open
         [InlineData(".,COM3")]      // the pipe \\.\pipe\MivanexFusionPipeCOM3 is missing: the native context is freed once
-        public void P1_StartWithAnAddressWhereNothingAnswers_ShowsTheConnectionBoxAndEnds(string name)
+        public void StartWithAnAddressWhereNothingAnswers_ShowsTheConnectionBoxAndEnds(string name)
         {
             Tool tool = Start(null, name, "1");
 
@@ -280,7 +280,7 @@ namespace PelveLio.Tests
         [InlineData("--ascii", "9600", true, "123456", ECONTROLLER.E_UNKOWN)]     // ASCII "VR;" answers first
         [InlineData("", "9600", false, "123456ABC", ECONTROLLER.E_HPLED)]        // then Modbus RTU at 9600
         [InlineData("--node 5", "", false, "", ECONTROLLER.E_UNKOWN)]            // nothing at node 1: failure box
-        public void P2_ConnectOnASerialLine_TriesAsciiThenModbus(string options, string baudrate, bool ascii, string bitstream, ECONTROLLER type)
+        public void ConnectOnASerialLine_TriesAsciiThenModbus(string options, string baudrate, bool ascii, string bitstream, ECONTROLLER type)
         {
             SerialLine();
             Standin(new[] { "--serial", StandinPort }.Concat(options.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).ToArray());
@@ -301,7 +301,7 @@ namespace PelveLio.Tests
         [Theory]
         [InlineData("7", false, "Node detected = 7")]
         [InlineData("200", true, "Node detection cancelled")]
-        public void P3_ScanNodeAddresses_FindsTheFirstNodeThatAnswersOrStops(string node, bool stop, string result)
+        public void ScanNodeAddresses_FindsTheFirstNodeThatAnswersOrStops(string node, bool stop, string result)
         {
             SerialLine();
             Standin("--serial", StandinPort, "--node", node);
@@ -345,7 +345,7 @@ namespace PelveLio.Tests
         // No firmware version read: the bitstream part number decides, or the gold-image number.
         [InlineData("--version 0.0.0.0 --pn 654321", "", "Gold Image Bitstream|", DialogResult.OK, true)]
         [InlineData("--version 0.0.0.0 --pn 111111", "", "MCS file is not compatible with the controller|Bitstream", DialogResult.OK, false)]
-        public void P4_SelectAFile_AcceptsAsksOrRefuses(string options, string file, string box, DialogResult answer, bool enabled)
+        public void SelectAFile_AcceptsAsksOrRefuses(string options, string file, string box, DialogResult answer, bool enabled)
         {
             Standin(options.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             Tool tool = Start(b => answer, "127.0.0.1", "1");
@@ -360,10 +360,10 @@ namespace PelveLio.Tests
         [Theory]
         [InlineData("tcp", true)]     // Modbus TCP from a console start: jump to the gold image, program, verify, field image
         [InlineData("ascii", true)]   // serial line in ASCII start mode: "JUMPC;", then Modbus RTU at node 1
-        [InlineData("pipe", true)]    // P7: the JSON server's pipe from a console start, RTU through libmodbus; node 5,
+        [InlineData("pipe", true)]    // the JSON server's pipe from a console start, RTU through libmodbus; node 5,
                                       // so the gold image is found at node 1 after a read at node 5 fails
         [InlineData("tcp", false)]    // Verify only, of a file never programmed: verification fails, the update too
-        public void P5_P7_ProgramAndVerify_UpdatesTheController(string line, bool program)
+        public void ProgramAndVerify_UpdatesTheController(string line, bool program)
         {
             Controller controller;
             Tool tool;
@@ -423,7 +423,7 @@ namespace PelveLio.Tests
         static extern int unlink(string path);
 
         [Fact]
-        public void P6_HelpAboutAndTheUsbSerialLink_OpenTheirDialogs()
+        public void HelpAboutAndTheUsbSerialLink_OpenTheirDialogs()
         {
             Tool tool = Start(null);
 

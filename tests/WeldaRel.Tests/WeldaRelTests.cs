@@ -20,7 +20,7 @@ public class WeldaRelTests
 
     static FieldInfo Field(string name) => typeof(WeldaRel.WeldaRel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
 
-    [Fact] // W1 + W3: the native start on its own thread logs its context; stop runs the native stop and waits.
+    [Fact] // The native start on its own thread logs its context; stop runs the native stop and waits.
     public void ConsoleOnStart_LogsTheNativeContext_ConsoleOnStopStopsIt()
     {
         var service = new WeldaRel.WeldaRel();
@@ -50,7 +50,7 @@ public class WeldaRelTests
         Assert.True(stopWaited);
     }
 
-    [Fact] // W2: as installutil does: the RunInstaller(true) type, created and run, installs the service as NetworkService.
+    [Fact] // As installutil does: the RunInstaller(true) type, created and run, installs the service as NetworkService.
     public void InstallTool_FindsProjectInstaller_ServiceNameAndAccount()
     {
         var type = typeof(WeldaRel.WeldaRel).Assembly.GetTypes().Single(t => t.IsSubclassOf(typeof(Installer))

@@ -106,7 +106,7 @@ namespace evlelix.Tests
         [InlineData(true, null)]
         [InlineData(false, null)]
         [InlineData(false, "<html>Service Unavailable</html>")] // something else on the port answers with a page
-        public void E1_Connect_ShowsServerVersionOrNotConnectedWithAdvice(bool serverUp, string page)
+        public void Connect_ShowsServerVersionOrNotConnectedWithAdvice(bool serverUp, string page)
         {
             if (serverUp)
                 StartServer();
@@ -138,7 +138,7 @@ namespace evlelix.Tests
         }
 
         [Fact]
-        public void E2_Motor1_UpDownStatusAndHome_PositionFollowsTheServer()
+        public void Motor1_UpDownStatusAndHome_PositionFollowsTheServer()
         {
             StartServer();
             Start(port.ToString());
@@ -159,7 +159,7 @@ namespace evlelix.Tests
         }
 
         [Fact]
-        public void E3_SystemStatus_ShowsRawAndParsedReply()
+        public void SystemStatus_ShowsRawAndParsedReply()
         {
             StartServer();
             Start(port.ToString());
@@ -171,7 +171,7 @@ namespace evlelix.Tests
         }
 
         [Fact]
-        public void E4_Led1_EnableAndDimmingPercentReachTheServer()
+        public void Led1_EnableAndDimmingPercentReachTheServer()
         {
             StartServer();
             Start(port.ToString());
@@ -189,7 +189,7 @@ namespace evlelix.Tests
         }
 
         [Fact]
-        public void E5_Timer_ShowsPositionThenStopsAfterFourFailures()
+        public void Timer_ShowsPositionThenStopsAfterFourFailures()
         {
             StartServer();
             Start(port.ToString());
