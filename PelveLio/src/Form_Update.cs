@@ -765,14 +765,7 @@ namespace PelveLio
 
             if (openFileDialog.ShowDialog() == DialogResult.OK)
             {
-                if (_DeviceBitstreamIsGoldImage == true)
-                {
-                    EnableUpdate(openFileDialog);
-                }
-                else
-                {
-                    EnableUpdate(openFileDialog);
-                }
+                EnableUpdate(openFileDialog);
             }
         }
 
@@ -1056,7 +1049,7 @@ namespace PelveLio
 
         private async void ButtonUpdateClick(object sender, EventArgs e)
         {
-            string sDarkMatterMessage;
+            string sConfirmationMessage;
             // "Stop" only appears during a node scan, so this click cancels the scan instead of
             // updating.
             if (button_update.Text == "Stop")
@@ -1067,11 +1060,11 @@ namespace PelveLio
             {
                 if (_DeviceBitstreamIsGoldImage)
                 {
-                    sDarkMatterMessage = "Damaged Controller Field Image Detected!. Updating the controller with a wrong file may cause permanent damage to the controller.";
+                    sConfirmationMessage = "Damaged Controller Field Image Detected!. Updating the controller with a wrong file may cause permanent damage to the controller.";
                 }
                 else
                 {
-                    sDarkMatterMessage = "Please confirm before updating the controller. This operation may take a few minutes. The operation cannot be cancelled.";
+                    sConfirmationMessage = "Please confirm before updating the controller. This operation may take a few minutes. The operation cannot be cancelled.";
                 }
 
                 // Progress report object to handle progress bar
@@ -1090,7 +1083,7 @@ namespace PelveLio
 
 
                 DialogResult answer = MessageBox.Show(this,
-                    sDarkMatterMessage,
+                    sConfirmationMessage,
                     "Update confirmation",
                     MessageBoxButtons.OKCancel,
                     MessageBoxIcon.Exclamation);
