@@ -195,9 +195,9 @@ namespace PelveLio
         /// </summary>
         public double ReadFPGA3V3()
         {
-            uint RawValue = Read32bitReg((uint)V3V3V_OFFSET);
+            uint RawValue = Read32bitReg(V3V3V_OFFSET);
             // Example: a raw value of 2700 gives 2700 * 5.008 / 4096 = 3.301 V.
-            return (double)RawValue * 5.008 / 4096.00;
+            return RawValue * 5.008 / 4096.00;
         }
 
         /// <summary>
@@ -205,9 +205,9 @@ namespace PelveLio
         /// </summary>
         public double ReadFPGA1V8()
         {
-            uint RawValue = Read32bitReg((uint)V1V8V_OFFSET);
+            uint RawValue = Read32bitReg(V1V8V_OFFSET);
             // Example: a raw value of 2458 gives 2458 * 3.000 / 4096 = 1.800 V.
-            return (double)RawValue * 3.000 / 4096.00;
+            return RawValue * 3.000 / 4096.00;
         }
 
         /// <summary>
@@ -215,9 +215,9 @@ namespace PelveLio
         /// </summary>
         public double ReadFPGA1V0()
         {
-            uint RawValue = Read32bitReg((uint)V1V_OFFSET);
+            uint RawValue = Read32bitReg(V1V_OFFSET);
             // Example: a raw value of 1365 gives 1365 * 3.000 / 4096 = 1.000 V.
-            return (double)RawValue * 3.000 / 4096.00;
+            return RawValue * 3.000 / 4096.00;
         }
  
         /// <summary>
@@ -266,7 +266,7 @@ namespace PelveLio
             }
             OutputReg = Convert.ToUInt32(OutputReg & ~AuxMask);
             // Value is shifted in without masking, so it must fit the 2-bit field (0 to 3).
-            OutputReg |= Convert.ToUInt32(Convert.ToInt32(Value) << Offset);
+            OutputReg |= Convert.ToUInt32(Value << Offset);
 
             Modbus_32bitregTo16bitRegs(OutputReg, ref Data[0], ref Data[1]);
             modbusInterface.WriteMultipleRegisters(Convert.ToUInt16(DOUTPUTS_OFFSET), Data);
@@ -334,9 +334,8 @@ namespace PelveLio
                          Convert.ToChar(Rev >> 16 & 0x000000FF).ToString();
 
             }
-            catch(Exception E)
+            catch(Exception)
             {
-                string ErrorMessage = E.Message;
             }
 
             // return PN-RevA.
@@ -350,7 +349,7 @@ namespace PelveLio
         {
             ushort[] CfgValue = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(MODBUS_CONFIG_REG_OFFSET), 2);
             // The address is the low byte of the second word.
-            return CfgValue[1] & 0xFF;
+            return CfgValue[1] & SOFT_REGS_MODBUS_CONFIG_MBUS_NODE_A_MASK;
         }
     
         /// <summary>
@@ -376,7 +375,7 @@ namespace PelveLio
         {
             ushort[] CfgValue = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(MODBUS_CONFIG_REG_OFFSET), 2);
             // Returns bits 8-11, giving a value from 0 to 15.
-            return (CfgValue[1] & SOFT_REGS_MODBUS_CONFIG_MBUS_BDRATE_MASK) >> 8; 
+            return (CfgValue[1] & SOFT_REGS_MODBUS_CONFIG_MBUS_BDRATE_MASK) >> SOFT_REGS_MODBUS_CONFIG_MBUS_BDRATE_OFFSET;
         }
 
         /// <summary>
@@ -387,7 +386,7 @@ namespace PelveLio
             ushort[] CfgValue = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(MODBUS_CONFIG_REG_OFFSET), 2);
             // 0xF0FF clears only bits 8-11; Index must be 0 to 15 to stay within them.
             CfgValue[1] = Convert.ToUInt16(CfgValue[1] & 0xF0FF);
-            CfgValue[1] |= Convert.ToUInt16(Index << 8);
+            CfgValue[1] |= Convert.ToUInt16(Index << SOFT_REGS_MODBUS_CONFIG_MBUS_BDRATE_OFFSET);
             modbusInterface.WriteMultipleRegisters(Convert.ToUInt16(MODBUS_CONFIG_REG_OFFSET), CfgValue);
         }
  
@@ -558,11 +557,11 @@ namespace PelveLio
             // The first read returns the upper 16 bits of the result and the second read the lower
             // 16 bits.
             ushort[] RetVal = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(EEPROM_CMD_OFFSET), 2);
-            uint LSW = Convert.ToUInt32((uint)RetVal[1] & 0x0000FFFF) << 16;
+            uint MSW = Convert.ToUInt32((uint)RetVal[1] & 0x0000FFFF) << 16;
             RetVal = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(EEPROM_CMD_OFFSET), 2);
-            uint MSW = Convert.ToUInt32(RetVal[1]);
-            MSW &= 0x0000FFFF;
-            return LSW + MSW;
+            uint LSW = Convert.ToUInt32(RetVal[1]);
+            LSW &= 0x0000FFFF;
+            return MSW + LSW;
         }
 
         /// <summary>
@@ -642,13 +641,9 @@ namespace PelveLio
         /// </summary>
         private uint Read32bitReg(uint RegisterAddr)
         {
-            ushort[] RetVal;
-            uint Result;
-
-            RetVal = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(RegisterAddr), 2);
+            ushort[] RetVal = modbusInterface.ReadHoldingRegisters(Convert.ToUInt16(RegisterAddr), 2);
             // The first register is the high word.
-            Result = Modbus_16bitRegsTo32bitReg(RetVal[0], RetVal[1]);
-            return Result;
+            return Modbus_16bitRegsTo32bitReg(RetVal[0], RetVal[1]);
         }
   
         /// <summary>
@@ -746,7 +741,7 @@ namespace PelveLio
         {
             int i, j;
             ushort[] AddrToSend = new ushort[2];
-            AddrToSend[0] = (ushort)(((ushort)(Addr >> 16)));
+            AddrToSend[0] = (ushort)(Addr >> 16);
             AddrToSend[1] = (ushort)(Addr & 0xFFFF);
 
             // The address is written, high word first, before the data it applies to.
@@ -758,8 +753,8 @@ namespace PelveLio
             for (i = 0; i < (Data.Count / 2); i++)
             {
                 // Bytes are paired big-endian, e.g. 0x12, 0x34 become 0x1234.
-                tx_data[i] = Convert.ToUInt16(((ushort)Data[j]) << 8);
-                tx_data[i] += Convert.ToUInt16((ushort)Data[j+1]);
+                tx_data[i] = Convert.ToUInt16(Data[j] << 8);
+                tx_data[i] += Convert.ToUInt16(Data[j+1]);
                 j = j + 2;
             }
             modbusInterface.WriteMultipleRegisters(UPDATE_DATA_MODBUS_REG, tx_data);
@@ -768,7 +763,7 @@ namespace PelveLio
         {
             int i;
             ushort[] AddrToSend = new ushort[2];
-            AddrToSend[0] = (ushort)(((ushort)(Addr >> 16)));
+            AddrToSend[0] = (ushort)(Addr >> 16);
             AddrToSend[1] = (ushort)(Addr & 0xFFFF);
 
             modbusInterface.WriteMultipleRegisters(UPDATE_ADDR_MODBUS_REG, AddrToSend);
