@@ -63,7 +63,7 @@ namespace PelveLio
 
             byte checksum = (byte)(((byte)~(sum)) + 1);
 
-            return (((byte)checksum) == uint.Parse(hexNum.Substring(hexNum.Length-2), System.Globalization.NumberStyles.HexNumber));
+            return (checksum == uint.Parse(hexNum.Substring(hexNum.Length-2), System.Globalization.NumberStyles.HexNumber));
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace PelveLio
             bool fwVersionFound = false;
             bool maxBaudFound = false;
 
-            FileStream fs = File.OpenRead(@Filename);
+            FileStream fs = File.OpenRead(Filename);
             
             using (StreamReader sr = new StreamReader(fs, Encoding.UTF8)) {
                 string lastLine = "";

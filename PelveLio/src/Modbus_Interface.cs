@@ -247,7 +247,7 @@ namespace PelveLio {
                 // read 2 registers at a time
                 for(int i = 0; i < nRegsToRead; i += 2) {
                     UInt16[] _tmpRet = new UInt16[2];
-                    bStatus &= 0 <= modbus_read_registers(modbusPtr, (int)(uOffset + i), 2, _tmpRet);
+                    bStatus &= 0 <= modbus_read_registers(modbusPtr, uOffset + i, 2, _tmpRet);
                     uRet[i] = _tmpRet[0];
                     if(i + 1 < nRegsToRead)
                         uRet[i + 1] = _tmpRet[1];
@@ -271,7 +271,7 @@ namespace PelveLio {
             if(_UsingPipe) {
                 UInt16[] uRet;
                 // A failed native read is an error, as it is for the NModbus masters.
-                if(!MReadRegister(uOffset, (int)nSize, out uRet))
+                if(!MReadRegister(uOffset, nSize, out uRet))
                     throw new System.IO.IOException("Modbus read failed");
                 return (uRet);
             } else if(isTCPIP) {
@@ -299,7 +299,7 @@ namespace PelveLio {
         public UInt16[] ReadInputRegisters(UInt16 startAddress, UInt16 numberOfPoints) {
             if(_UsingPipe) {
                 UInt16[] uRet;
-                if(!MReadRegister(startAddress, (int)numberOfPoints, out uRet))
+                if(!MReadRegister(startAddress, numberOfPoints, out uRet))
                     throw new System.IO.IOException("Modbus read failed");
                 return (uRet);
             } else if(isTCPIP) {
