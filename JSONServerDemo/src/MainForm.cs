@@ -269,7 +269,7 @@ namespace JSONServerDemo
                         // property set below. Every other case returns inside the switch. The
                         // float here only validates the value; the value sent is parsed again as a
                         // double in AddParameters.
-                        if (!float.TryParse(value, out float result))
+                        if (!float.TryParse(value, out _))
                         {
                             ConsoleLog("could not parse value: " + value + " used for set velocity, please input a float value");
                             return false;
@@ -376,7 +376,7 @@ namespace JSONServerDemo
                         return false;
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     // if an exception is thrown something went wrong, store last result to display to the script operator
                     ConsoleLog(s_retVal);
@@ -432,7 +432,7 @@ namespace JSONServerDemo
                                 return false;
                             }
 
-                            var obj = (JObject)((JObject)JObject.Parse(s_retVal))["result"];
+                            var obj = (JObject)JObject.Parse(s_retVal)["result"];
                             if (obj == null)
                             {
                                 ConsoleLog("failed to get illumination mode");
@@ -538,7 +538,7 @@ namespace JSONServerDemo
                 var response = await client.PostAsync(request);
                 return response.Content;
             }
-            catch(Exception e) // if something went wrong notify user
+            catch(Exception) // if something went wrong notify user
             {
                  ConsoleLog("request failed");
                 // Callers that parse the reply get this non-JSON text and fail at parse time; the
@@ -628,7 +628,7 @@ namespace JSONServerDemo
 
                 client = new RestClient(ipAddress);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
                 MessageBox.Show("please enter valid address");
                 return;

@@ -26,8 +26,7 @@ namespace WeldaRel
         {
             pContext = EvvazoStartSystem();
             // Logs the handle as a number. A long holds a 64-bit pointer.
-            long p = (long)pContext;
-            EventLog.WriteEntry("EvvazoStartSystem return " + p.ToString());
+            EventLog.WriteEntry("EvvazoStartSystem return " + (long)pContext);
         }
 
         private unsafe void StopService()
