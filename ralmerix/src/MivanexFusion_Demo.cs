@@ -41,7 +41,7 @@ namespace ralmerix
             var obj = JToken.Load(reader);
             if (obj.Type == JTokenType.Integer)
             {
-                return ((System.Object)obj).ToString();
+                return obj.ToString();
             }
             else if (obj.Type == JTokenType.Object)
             {

@@ -123,8 +123,8 @@ namespace evlelix
                     // types, falls to the last branch and is added as the object itself.
                     if (item.GetType() == typeof(Dictionary<string, string>))
                     {
-                        Dictionary<string, string> myItemDict = ((Dictionary<string, string>)item);
-                        foreach (KeyValuePair<string, string> entry in (Dictionary<string, string>)myItemDict)
+                        Dictionary<string, string> myItemDict = (Dictionary<string, string>)item;
+                        foreach (KeyValuePair<string, string> entry in myItemDict)
                         {
                             listBox_output.Items.Add(String.Format("{0}:{1}", entry.Key, entry.Value));
                         }
@@ -157,8 +157,8 @@ namespace evlelix
                 {
                     if (item.GetType() == typeof(Dictionary<string, string>))
                     {
-                        Dictionary<string, string> myItemDict = ((Dictionary<string, string>)item);
-                        foreach (KeyValuePair<string, string> entry in (Dictionary<string, string>)myItemDict)
+                        Dictionary<string, string> myItemDict = (Dictionary<string, string>)item;
+                        foreach (KeyValuePair<string, string> entry in myItemDict)
                         {
                             if (entry.Key.Equals(key))
                             {
@@ -166,10 +166,6 @@ namespace evlelix
                                 return true;
                             }
                         }
-                    }
-                    else if (item.GetType() == typeof(MivanexFusion_JsonErrorResponse))
-                    {
-                        MivanexFusion_JsonErrorResponse myErrItem = (MivanexFusion_JsonErrorResponse)item;
                     }
                 }
                 return false;
@@ -182,10 +178,9 @@ namespace evlelix
         //Report LED 1 PWM 
         private void trackBar_led1_pwm_Scroll(object sender, EventArgs e)
         {
-            Int32 pwmValue = trackBar_led1_pwm.Value;
             // This only updates the display. The level reaches the LED only through the Set
             // button.
-            textBox_led1_pwm.Text = (pwmValue.ToString() + "%");
+            textBox_led1_pwm.Text = trackBar_led1_pwm.Value + "%";
         }
         //Call the Home function for Motor 1
         private void button_motorhome_Click(object sender, EventArgs e)
@@ -209,8 +204,8 @@ namespace evlelix
                 {
                     if (item.GetType() == typeof(Dictionary<string, string>))
                     {
-                        Dictionary<string, string> myItemDict = ((Dictionary<string, string>)item);
-                        foreach (KeyValuePair<string, string> entry in (Dictionary<string, string>)myItemDict)
+                        Dictionary<string, string> myItemDict = (Dictionary<string, string>)item;
+                        foreach (KeyValuePair<string, string> entry in myItemDict)
                         {
                             if (entry.Key == "boolEnableSoftLimits")
                             {
@@ -267,8 +262,8 @@ namespace evlelix
                     {
                         if (item.GetType() == typeof(Dictionary<string, string>))
                         {
-                            Dictionary<string, string> myItemDict = ((Dictionary<string, string>)item);
-                            foreach (KeyValuePair<string, string> entry in (Dictionary<string, string>)myItemDict)
+                            Dictionary<string, string> myItemDict = (Dictionary<string, string>)item;
+                            foreach (KeyValuePair<string, string> entry in myItemDict)
                             {
                                 if (entry.Key.Equals("u32MotionStatus",StringComparison.CurrentCultureIgnoreCase))
                                 {
@@ -353,8 +348,7 @@ namespace evlelix
         {
             // The TrackBar runs from 0 to 100 (default Minimum, Maximum 100) and is sent as a
             // percentage, e.g. 40 becomes 40.0f.
-            float fnum = Convert.ToUInt32(trackBar_led1_pwm.Value);
-            rawContent = of.MivanexFusion_IlluminationSetPercentage("PFABUSLED1.IIlluminate.SetProperty", 0, fnum, out ecode);
+            rawContent = of.MivanexFusion_IlluminationSetPercentage("PFABUSLED1.IIlluminate.SetProperty", 0, trackBar_led1_pwm.Value, out ecode);
             if (ecode != HttpStatusCode.OK)
             {
                 listBox_output.Items.Add(String.Format("HTTP Status Code returned: {0}", ecode));
@@ -372,7 +366,7 @@ namespace evlelix
         {
             // The control allows 0 to 2000 µm with three decimals, in steps of 50. The decimal is
             // narrowed to float, e.g. 12.345.
-            float val = ((float)numericUpDown_move_um.Value);
+            float val = (float)numericUpDown_move_um.Value;
             rawContent = of.MivanexFusion_MotorMoveRelative("PFABUSMotor1.IMotion.MoveDistanceUm", 0, val, out ecode);
             if (ecode != HttpStatusCode.OK)
             {
@@ -389,10 +383,10 @@ namespace evlelix
         //Call the Motor Move Relative functions for Motor 1
         private void button_motormovedown_Click(object sender, EventArgs e)
         {
-            float val = ((float)numericUpDown_move_um.Value);
+            float val = (float)numericUpDown_move_um.Value;
             // The same distance with its sign flipped. The control never goes below 0, so the
             // direction comes only from which button was pressed.
-            rawContent = of.MivanexFusion_MotorMoveRelative("PFABUSMotor1.IMotion.MoveDistanceUm", 0, (val * -1.0f), out ecode);
+            rawContent = of.MivanexFusion_MotorMoveRelative("PFABUSMotor1.IMotion.MoveDistanceUm", 0, -val, out ecode);
             if (ecode != HttpStatusCode.OK)
             {
                 listBox_output.Items.Add(String.Format("HTTP Status Code returned: {0}", ecode));

@@ -79,8 +79,6 @@ namespace evlelix
 
             ir_get = client.Execute(r_get);
 
-            List<Object> solutionKeyValues = new List<Object>();
-
             try
             {
                 // The reply is expected as an array, matching the batch form of the request.
@@ -91,7 +89,6 @@ namespace evlelix
                 {
                     if (response.result != null)
                     {
-                        solutionKeyValues.Add(response.result);
                         // Only results that deserialized as a string-to-string dictionary are
                         // searched; any other result shape leads to false.
                         if (response.result.GetType() == typeof(Dictionary<string, string>))
@@ -115,7 +112,7 @@ namespace evlelix
                 // JSON at all, such as an error page, fails that parse too and also returns false.
                 try
                 {
-                    var response = Newtonsoft.Json.JsonConvert.DeserializeObject<MivanexFusion_JsonResponse>(ir_get.Content);
+                    Newtonsoft.Json.JsonConvert.DeserializeObject<MivanexFusion_JsonResponse>(ir_get.Content);
                 }
                 catch (Newtonsoft.Json.JsonException)
                 {
